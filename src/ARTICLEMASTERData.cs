@@ -9,12 +9,6 @@ using System.Data.OracleClient;
 
 
 using ReflectionStudio.Core.Events;
-using ReflectionStudio.Core.Utilities;
-using ReflectionStudio.Core.Services.Inventory;
-using ReflectionStudio.Core.Database;
-using ReflectionStudio.Data.Core.DataStore;
-using ReflectionStudio.Core.Workflow;
-using ReflectionStudio.Core.Factories.WorkFlow;
 
 
 namespace WPFExcelReport

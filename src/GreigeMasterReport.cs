@@ -14,7 +14,6 @@ using System.Text;
 using System.Diagnostics;
 using ReflectionStudio.Core.Events;
 using ReflectionStudio.Core;
-using ReflectionStudio.Core.Database;
 using ReflectionStudio.Core.FTPClient;
 
 #endregion
@@ -84,7 +83,7 @@ namespace WPFExcelReport
             RightSelvage = dwWASTKE["WAKRLEIST"].ToString().Trim();
 
             //左侧边
-            var selvages = from s in dsSource.Tables["WTLEIST"].AsEnumerable()
+            IEnumerable<DataRow> selvages = from s in dsSource.Tables["WTLEIST"].AsEnumerable()
                            where s.Field<string>("WTLLEIST").Trim() == LeftSelvage
                            select s;
             selvages = selvages.Distinct();

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using System.Data.OracleClient;
-using ReflectionStudio.Core.Parser;
 using System.Windows;
 using System.Windows.Controls;
-using ReflectionStudio.Core.ConnectionMonitoring;
 using ReflectionStudio.Core.Events;
 namespace WPFExcelReport
 {
