@@ -330,6 +330,7 @@ namespace WPFExcelReport
                     sqlQuery.Parameters.Add("WDAUFLFD", OracleType.NVarChar).Value = dwVKPOS["VKPAUFLFD"];
                     sqlQuery.Parameters.Add("WDAUFPOS", OracleType.NVarChar).Value = dwVKPOS["VKPAUFPOS"];
                     set = this.Connect2Proxy(sqlQuery);
+                    if (set.Tables.Count > 0) set.Tables[0].TableName = "WDECK";
                 }
                 retVal.Merge(set);
             }
@@ -665,7 +666,7 @@ namespace WPFExcelReport
             try
             {
                 sqlQuery = OracleDB.CreateCommand();
-                sqlQuery.CommandText = "SELECT GSART,GSVAR,GSFARBE,GSCBEZ FROM GSCOLOR";
+                sqlQuery.CommandText = "SELECT GSCART,GSCVAR,GSCFARBE,GSCBEZ FROM GSCOLOR";
                 set = this.Connect2Proxy(sqlQuery);
                 if (set.Tables.Count > 0)
                 {

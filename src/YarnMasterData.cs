@@ -17,11 +17,14 @@ namespace WPFExcelReport
         public YarnMasterData()
         { }
         /// <summary>
-        /// Drains TableQueue and adds one empty table per queued name to the target; the queue is
-        /// empty afterwards even if some names were skipped.
+        /// Queues the yarn tables, drains TableQueue and adds one empty table per queued name to the
+        /// target; the queue is empty afterwards even if some names were skipped.
         /// </summary>
         public DataSet LoadTableStructure(DataSet dsTarget)
         {
+            TableQueue.Enqueue("GSDAT");
+            TableQueue.Enqueue("GSCOLOR");
+            TableQueue.Enqueue("GASTGA");
             try
             {
 
@@ -144,14 +147,8 @@ namespace WPFExcelReport
                     CleanQueue.Enqueue("GSGARNNR");
                     CleanQueue.Enqueue("GSRECHNR");
 
-                    // GSGARNNR and GSRECHNR are scaled by DivideBy100 before import, so a stored
-                    // 2000 is imported as 20.
-                    DivideBy100(dsResult.Tables[0], CleanQueue);
-
-                    CleanQueue = new Queue();
-                    CleanQueue.Enqueue("GSGARNNR");
-                    CleanQueue.Enqueue("GSRECHNR");
-
+                    // GSGARNNR and GSRECHNR are scaled once by DivideBy100 before import, so a
+                    // stored 2000 is imported as 20.
                     DivideBy100(dsResult.Tables[0], CleanQueue);
 
                 }
