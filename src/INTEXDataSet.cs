@@ -1,14 +1,20 @@
 using System.Data;
+using System.IO;
 
 namespace WPFExcelReport
 {
-    /// <summary>The typed tables the write side fills: WASTAMM, BSFARB, WDECK, PEGPLAN and DRAFTING.</summary>
+    /// <summary>
+    /// The typed tables the write side fills: WASTAMM, BSFARB, WDECK, PEGPLAN and DRAFTING, with the columns
+    /// and types of the schema file INTEXDataSet.xsd, which the assembly carries.
+    /// </summary>
     public class INTEXDataSet : DataSet
     {
         public INTEXDataSet()
         {
-            foreach (string name in new[] { "WASTAMM", "BSFARB", "WDECK", "PEGPLAN", "DRAFTING" })
-                Tables.Add(name);
+            using (Stream schema = typeof(INTEXDataSet).Assembly.GetManifestResourceStream("WPFExcelReport.INTEXDataSet.xsd"))
+            {
+                ReadXmlSchema(schema);
+            }
         }
 
         public DataTable WASTAMM => Tables["WASTAMM"];
