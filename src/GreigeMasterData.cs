@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Data.OracleClient;
 using ReflectionStudio.Core.Events;
 
@@ -436,11 +437,9 @@ namespace WPFExcelReport
                 object[] colourway = { "WAKMANDANT", dwWAFARBEN["WAFMANDANT"].ToString(), "WAKART", dwWAFARBEN["WAFART"].ToString(),
                     "WAKVAR", dwWAFARBEN["WAFVAR"].ToString(), "WAKZUSATZ", dwWAFARBEN["WAFZUSATZ"].ToString() };
                 decimal position = this.ReadTable("WASTKE", colourway).Rows.Count + 1;
-                this.InsertRow("WASTKE", null, colourway[0], colourway[1], colourway[2], colourway[3], colourway[4], colourway[5],
-                    colourway[6], colourway[7], "WAKPOS", position, "WAKKART", dwBSFARB["BSFKART"], "WAKKVAR", dwBSFARB["BSFKVAR"],
-                    "WAKKFARBE", dwBSFARB["BSFKFARBE"], "WAKEAFAKTR", 1m);
-                retVal.Merge(this.ReadTable("WASTKE", colourway[0], colourway[1], colourway[2], colourway[3], colourway[4], colourway[5],
-                    colourway[6], colourway[7], "WAKPOS", position));
+                this.InsertRow("WASTKE", null, colourway.Concat(new object[] { "WAKPOS", position, "WAKKART", dwBSFARB["BSFKART"], "WAKKVAR", dwBSFARB["BSFKVAR"],
+                    "WAKKFARBE", dwBSFARB["BSFKFARBE"], "WAKEAFAKTR", 1m }).ToArray());
+                retVal.Merge(this.ReadTable("WASTKE", colourway.Concat(new object[] { "WAKPOS", position }).ToArray()));
             }
             catch (Exception ex)
             {

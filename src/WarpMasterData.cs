@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Data.OracleClient;
 using ReflectionStudio.Core.Events;
 
@@ -101,8 +102,8 @@ namespace WPFExcelReport
             try
             {
                 object[] beam = { "BSMANDANT", dwBSFARB["BSFMANDANT"].ToString(), "BSKART", dwBSFARB["BSFKART"].ToString(), "BSKVAR", dwBSFARB["BSFKVAR"].ToString() };
-                this.InsertRow("BSSATZ", null, beam[0], beam[1], beam[2], beam[3], beam[4], beam[5], "BSUCTYP", type, "BSFDZ", ends, "BSANZ", beams,
-                    "BSNEUB", dwBSFARB["BSFNEUB"], "BSNEUD", dwBSFARB["BSFNEUD"], "BSAENB", dwBSFARB["BSFAENB"], "BSAEND", dwBSFARB["BSFAEND"]);
+                this.InsertRow("BSSATZ", null, beam.Concat(new object[] { "BSUCTYP", type, "BSFDZ", ends, "BSANZ", beams,
+                    "BSNEUB", dwBSFARB["BSFNEUB"], "BSNEUD", dwBSFARB["BSFNEUD"], "BSAENB", dwBSFARB["BSFAENB"], "BSAEND", dwBSFARB["BSFAEND"] }).ToArray());
                 retVal.Merge(this.ReadTable("BSSATZ", beam));
             }
             catch (Exception ex)
@@ -140,8 +141,8 @@ namespace WPFExcelReport
             {
                 object[] header = { "BHMANDANT", dwBSSATZ["BSMANDANT"].ToString(), "BHKART", dwBSSATZ["BSKART"].ToString(),
                     "BHKVAR", dwBSSATZ["BSKVAR"].ToString(), "BHPOS", pos };
-                this.InsertRow("BHSATZ", null, header[0], header[1], header[2], header[3], header[4], header[5], header[6], header[7],
-                    "BHTYP", type, "BHWERK", dwDispo["WERK"], "BHABT", dwDispo["ABT"], "BHNEUBEN", UserID, "BHAENDBEN", UserID);
+                this.InsertRow("BHSATZ", null, header.Concat(new object[] { "BHTYP", type, "BHWERK", dwDispo["WERK"], "BHABT", dwDispo["ABT"],
+                    "BHNEUBEN", UserID, "BHAENDBEN", UserID }).ToArray());
                 retVal.Merge(this.ReadTable("BHSATZ", header));
             }
             catch (Exception ex)
@@ -160,8 +161,7 @@ namespace WPFExcelReport
                 object[] beam = { "BSFMANDANT", dwBHSATZ["BHMANDANT"].ToString(), "BSFKART", dwBHSATZ["BHKART"].ToString(),
                     "BSFKVAR", dwBHSATZ["BHKVAR"].ToString(), "BSFKFARBE", colour };
                 decimal today = Convert.ToDecimal(DateTime.Now.ToString("yyyyMMdd"));
-                this.InsertRow("BSFARB", null, beam[0], beam[1], beam[2], beam[3], beam[4], beam[5], beam[6], beam[7],
-                    "BSFNEUB", UserID, "BSFNEUD", today, "BSFAENB", UserID, "BSFAEND", today);
+                this.InsertRow("BSFARB", null, beam.Concat(new object[] { "BSFNEUB", UserID, "BSFNEUD", today, "BSFAENB", UserID, "BSFAEND", today }).ToArray());
                 retVal.Merge(this.ReadTable("BSFARB", beam));
             }
             catch (Exception ex)
@@ -179,8 +179,8 @@ namespace WPFExcelReport
             {
                 object[] link = { "BAKMANDANT", dwParent["BSFMANDANT"].ToString(), "BAKART", dwParent["BSFKART"].ToString(),
                     "BAKVAR", dwParent["BSFKVAR"].ToString(), "BAKFARBE", dwParent["BSFKFARBE"].ToString(), "BAKPOS", (decimal)index };
-                this.InsertRow("BASTKE", null, link[0], link[1], link[2], link[3], link[4], link[5], link[6], link[7], link[8], link[9],
-                    "BAKKART", dwChild["BSFKART"], "BAKKVAR", dwChild["BSFKVAR"], "BAKKFARBE", dwChild["BSFKFARBE"], "BAKANZ", 1m);
+                this.InsertRow("BASTKE", null, link.Concat(new object[] { "BAKKART", dwChild["BSFKART"], "BAKKVAR", dwChild["BSFKVAR"],
+                    "BAKKFARBE", dwChild["BSFKFARBE"], "BAKANZ", 1m }).ToArray());
                 retVal.Merge(this.ReadTable("BASTKE", link));
             }
             catch (Exception ex)
