@@ -1,6 +1,7 @@
 -- Tables and columns of the mill's database that the module reads and writes, laid out for the
 -- SQLite stand-in server. CHAR keys compare with trailing blanks ignored (COLLATE RTRIM), as Oracle
--- compares CHAR values; numbers are DECIMAL so that they read back as decimal.
+-- compares CHAR values, and triggers store them blank-padded to their width, as Oracle stores CHAR;
+-- numbers are DECIMAL so that they read back as decimal.
 CREATE TABLE HRSTAMM (
   HRMANDANT CHAR(2) COLLATE RTRIM DEFAULT '',
   HRBENID CHAR(8) COLLATE RTRIM DEFAULT '',
