@@ -140,7 +140,11 @@ namespace WPFExcelReport
             return "";
         }
 
-        public string GetGB2312Value(string value) => m_Base.GetGB2312Value(value);
+        /// <summary>
+        /// Text in its stored form (GB2312 bytes as ISO-8859-1 characters) decoded; text the data
+        /// classes already decoded (it holds characters above U+00FF) is left as it is.
+        /// </summary>
+        public string GetGB2312Value(string value) => value.Any(c => c > '\u00FF') ? value : m_Base.GetGB2312Value(value);
 
         public string Right(string value, int length) => m_Base.Right(value, length);
 

@@ -100,7 +100,7 @@ namespace WPFExcelReport
                     qu.Enqueue("WTLLEIST");
                     qu.Enqueue(UpLow + "EdgeDes");
                     qu.Enqueue("WTLBEZ");
-                    WTLBEZLeft = dw["WTLBEZ"].ToString().Trim();
+                    WTLBEZLeft = GetGB2312Value(dw["WTLBEZ"].ToString().Trim());
 
                     qu.Enqueue(UpLow + "EdgeDraft");
                     qu.Enqueue("WTLPASSNR");
@@ -135,7 +135,7 @@ namespace WPFExcelReport
                     qu.Enqueue("WTLLEIST");
                     qu.Enqueue(UpLow + "EdgeDes");
                     qu.Enqueue("WTLBEZ");
-                    WTLBEZRight = dw["WTLBEZ"].ToString().Trim();
+                    WTLBEZRight = GetGB2312Value(dw["WTLBEZ"].ToString().Trim());
                     qu.Enqueue(UpLow + "EdgeDraft");
                     qu.Enqueue("WTLPASSNR");
                     qu.Enqueue(UpLow + "EdgeWeave");
@@ -166,15 +166,15 @@ namespace WPFExcelReport
             var Weave = "";
             leftTitle = "Drafting";
             centerTitle = "WATEXTE1";
-            rightTitle = dwWASTAMM[centerTitle].ToString().Replace("  ", "");
+            rightTitle = GetGB2312Value(dwWASTAMM[centerTitle].ToString().Replace("  ", ""));
             exAgent.SetCellValue(leftTitle, rightTitle, true);
             leftTitle = "WAFTCOMS";
             centerTitle = "WATEXTE2";
-            rightTitle = dwWASTAMM[centerTitle].ToString().Replace("  ", "");
+            rightTitle = GetGB2312Value(dwWASTAMM[centerTitle].ToString().Replace("  ", ""));
             exAgent.SetCellValue(leftTitle, rightTitle, true);
             leftTitle = "LEdgeDraftCOMS";
             centerTitle = "WATEXTE3";
-            rightTitle = dwWASTAMM[centerTitle].ToString().Replace("  ", "");
+            rightTitle = GetGB2312Value(dwWASTAMM[centerTitle].ToString().Replace("  ", ""));
             exAgent.SetCellValue(leftTitle, rightTitle, true);
 
             Weave = dwWASTAMM["WABIND"].ToString().Trim();
@@ -921,7 +921,7 @@ namespace WPFExcelReport
                 StartHideCount = 0;
                 RowBegin = 1;
                 RowEnd = 1;
-                exAgent.HideRows(1, 1, 365, 1);
+                exAgent.HideRows(1, 1, 1, 1);
             }
             catch (Exception e)
             {
