@@ -149,5 +149,27 @@ namespace WPFExcelReport.Tests
             // drafting P8: its name at row 29, column 24; D01-D08 down column 24 from row 30
             Assert.Equal(new[] { "顺穿", "1", "8", "" }, new[] { 29, 30, 37, 38 }.Select(r => Cell(sheet, r, 24)));
         }
+
+        [Fact]
+        public void PatternStringsShowTheWeftJumpBackAndTheWarpRepeatLevels()
+        {
+            var report = new BaseReport();
+            // weft: A2, B2, back to step 1 three times, then C4
+            Array weftRepeat = Array.CreateInstance(typeof(int), 4, 698), weft = Array.CreateInstance(typeof(int), 22, 698);
+            weft.SetValue(2, 0, 0);
+            weft.SetValue(2, 1, 1);
+            weftRepeat.SetValue(1, 0, 1);
+            weftRepeat.SetValue(3, 1, 1);
+            weft.SetValue(4, 2, 2);
+            Assert.Equal("(A2+B2)×3+C4", report.BuildPatternString(weftRepeat, weft, "WTSCHUSS"));
+            // warp: A4, B4 closed at level 1 twice, C2, everything closed at level 2 three times
+            Array warpRepeat = Array.CreateInstance(typeof(int), 4, 698), warp = Array.CreateInstance(typeof(int), 100, 698);
+            warp.SetValue(4, 0, 0);
+            warp.SetValue(4, 1, 1);
+            warpRepeat.SetValue(2, 0, 1);
+            warp.SetValue(2, 2, 2);
+            warpRepeat.SetValue(3, 1, 2);
+            Assert.Equal("((A4+B4)×2+C2)×3", report.BuildPatternString(warpRepeat, warp, "WTSAER"));
+        }
     }
 }
