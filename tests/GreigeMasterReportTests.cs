@@ -50,7 +50,6 @@ namespace WPFExcelReport.Tests
                 }
 
             var yarn = db.Connect(new YarnMasterData());
-            foreach (string table in new[] { "GSDAT", "GSCOLOR", "GASTGA" }) yarn.TableQueue.Enqueue(table);
             set = yarn.LoadTableStructure(set);
             foreach (string article in new[] { "Y100", "Y200", "Y300" })
             {

@@ -61,7 +61,6 @@ internal static class Program
     private static DataSet AddYarns(DataSet set, OracleConnection oracleDB, IntexReptServBLClient proxy)
     {
         var yarn = new YarnMasterData { OracleDB = oracleDB, proxy = proxy };
-        foreach (string table in new[] { "GSDAT", "GSCOLOR", "GASTGA" }) yarn.TableQueue.Enqueue(table);
         set = yarn.LoadTableStructure(set);
         var uses = new[] { ("WASTGA", "WAGG"), ("BASTGA", "BAGG"), ("GASTGA", "GAGG") };
         for (bool added = true; added;)
