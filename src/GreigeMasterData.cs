@@ -19,29 +19,11 @@ namespace WPFExcelReport
         /// <summary>Adds the greige tables, empty, with their columns.</summary>
         public DataSet LoadTableStructure(DataSet dsTarget)
         {
-            // The queue holds pairs, a table name followed by its query.
-            foreach (string table in new[] { "WASTAMM", "WAFARBEN", "WASTKE", "WASTGA", "WTGEW", "WASTPASS" })
-            {
-                TableQueue.Enqueue(table);
-                TableQueue.Enqueue("SELECT * FROM INTEX." + table + " WHERE RowNum<1");
-            }
             try
             {
-                while (TableQueue.Count > 0)
+                foreach (string table in new[] { "WASTAMM", "WAFARBEN", "WASTKE", "WASTGA", "WTGEW", "WASTPASS" })
                 {
-                    string CurTaleName = TableQueue.Dequeue() as string;
-                    string CurSQL = TableQueue.Dequeue() as string;
-                    orlReadCommand = OracleDB.CreateCommand();
-                    orlReadCommand.CommandText = CurSQL;
-                    dsResult = Connect2Proxy(orlReadCommand);
-                    if (dsResult.Tables.Count > 0)
-                    {
-                        dsResult.Tables[0].TableName = CurTaleName;
-                    }
-                    foreach (DataTable dtTemp in dsResult.Tables)
-                    {
-                        dsTarget = ImportDataTable(dsTarget, dtTemp);
-                    }
+                    dsTarget = ImportDataTable(dsTarget, this.TableStructure(table));
                 }
             }
             catch (Exception ex)
