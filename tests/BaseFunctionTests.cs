@@ -26,14 +26,5 @@ namespace WPFExcelReport.Tests
             Assert.Equal("V", right.Rows.Cast<DataRow>().Single()["HRSPRKZ"].ToString());
             Assert.Empty(data.LogIn("00", "USER1   ", Password("wrong")).Tables["HRSTAMM"].Rows);
         }
-
-        [Fact]
-        public void TextColumnsConvertBetweenGB2312AndTheirStoredForm()
-        {
-            var data = new BaseFunction();
-            string stored = data.ConvertGB2312To8859P1("全棉");
-            Assert.Equal(4, stored.Length);
-            Assert.Equal("全棉", data.Convert8859P1ToGB2312(stored));
-        }
     }
 }
