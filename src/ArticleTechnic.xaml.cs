@@ -333,13 +333,13 @@ namespace WPFExcelReport
           }
           blChanged = false;
 
-          // 按顺序读完未知纱线
-          foreach (DataRow dr in dtUnknown.Rows)
+          // 按顺序读完未知纱线; rows stay in dtUnknown, so a yarn the loader cannot find is tried once
+          foreach (DataRow dr in dtUnknown.Select(null, null, DataViewRowState.Added))
           {
             blChanged = true;
             dsSource = m_Yarn.BuildYarnMasterData(dsSource, dr);
           }
-          dtUnknown.Clear();
+          dtUnknown.AcceptChanges();
         }
 
         Tracer.Speak("已读取纱线信息");
@@ -445,6 +445,7 @@ namespace WPFExcelReport
       catch (System.Exception ex)
       {
         Tracer.Error(ex.StackTrace, ex);
+        throw;
       }
       return dsSource;
     }

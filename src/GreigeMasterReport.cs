@@ -230,11 +230,11 @@ namespace WPFExcelReport
                     qu.Enqueue("ComCN");
                     FillInCellbyQueue(qu, dw);
 
-                    // WANEUB takes the last row's value. The WANEUB-equals-WANEUB comparison never
-                    // adds anything to WAAENB.
+                    // WANEUB takes the last row's value; its changer WAAENB is collected when it is
+                    // another user.
                     WANEUB = dw["WANEUB"].ToString().Trim();
                     WANEUD = dw["WANEUD"].ToString();
-                    string WAAENBTmp = dw["WANEUB"].ToString().Trim();
+                    string WAAENBTmp = dw["WAAENB"].ToString().Trim();
                     if (WAAENBTmp != "")
                     {
                         if (WAAENBTmp != WANEUB)
@@ -382,10 +382,6 @@ namespace WPFExcelReport
                         ary.SetValue(WTSSCHUSS_HOLEN, WTSSCHUSS_UP, Begin + j - 1);
                     }
                 }
-                // The arrays are re-queued so the caller can dequeue them in the same order,
-                // aryWRWR first.
-                WRWRQueue.Enqueue(aryWRWR);
-                WRWRQueue.Enqueue(ary);
                 string g = BuildPatternString(aryWRWR, ary, "WTSCHUSS");
                 g = g.Replace("+", "");
                 strKeyWord = "WeftPatternString";
@@ -395,6 +391,13 @@ namespace WPFExcelReport
             catch (Exception e)
             {
                 Tracer.Error(e.StackTrace, e);
+            }
+            finally
+            {
+                // The arrays are re-queued, also after a failed record, so the caller can dequeue
+                // them in the same order, aryWRWR first.
+                WRWRQueue.Enqueue(aryWRWR);
+                WRWRQueue.Enqueue(ary);
             }
             return WRWRQueue;
         }
@@ -478,12 +481,15 @@ namespace WPFExcelReport
                         strColorRepeats = Field4.ToString();
                     exAgent.SetCellValue(strKeyWord, strColorRepeats, true);
                 }
-                WRWRQueue.Enqueue(aryWRWR);
-                WRWRQueue.Enqueue(ary);
             }
             catch (Exception e)
             {
                 Tracer.Error(e.StackTrace, e);
+            }
+            finally
+            {
+                WRWRQueue.Enqueue(aryWRWR);
+                WRWRQueue.Enqueue(ary);
             }
             return WRWRQueue;
         }
@@ -543,8 +549,8 @@ namespace WPFExcelReport
                 Yarn = GetGB2312Value(Yarn);
 
                 DataRow[] GSDATs = dsSource.Tables["GSDAT"].Select("GSART='" + strGart + "' AND GSVAR='" + strGvar + "'");
-                // AddInfos is not reset per yarn. A yarn without a GSDAT row shows the previous
-                // yarn's description.
+                // A yarn without a GSDAT row shows no description.
+                AddInfos = "";
                 if (GSDATs.Count() > 0)
                 {
                     AddInfos = GetGB2312Value(GSDATs[0]["GSGARNBEZ"].ToString().TrimEnd());
@@ -637,6 +643,7 @@ namespace WPFExcelReport
                 Yarn = GetGB2312Value(Yarn);
 
                 DataRow[] GSDATs = dsSource.Tables["GSDAT"].Select("GSART='" + strGart + "' AND GSVAR='" + strGvar + "'");
+                AddInfos = "";
                 if (GSDATs.Count() > 0)
                 {
                     AddInfos = GetGB2312Value(GSDATs[0]["GSGARNBEZ"].ToString().TrimEnd());
@@ -1285,8 +1292,8 @@ namespace WPFExcelReport
             }
 
             //accessories of WSH05 article
-            DataRow dwtemp = dsSource.Tables["BHSATZ"].Rows[0];
-            string WAAENBTmp = dwtemp["BHAENDBEN"].ToString().Trim();
+            DataRow dwtemp = dsSource.Tables["BHSATZ"].Rows.Count > 0 ? dsSource.Tables["BHSATZ"].Rows[0] : null;
+            string WAAENBTmp = dwtemp == null ? "" : dwtemp["BHAENDBEN"].ToString().Trim();
             if (WAAENBTmp != "")
             {
                 if (WAAENBTmp != WANEUB)
@@ -1310,9 +1317,10 @@ namespace WPFExcelReport
             {
                 if (TkeyType == "WS31")
                 {
-                    // Only the WS31 pass sets WarpEnds. The BS09 recursion still overwrites
-                    // WarpBeamEnds11, so TotalEnds uses the last beam read.
+                    // Only the WS31 pass sets WarpEnds and WarpBeamEnds11, so TotalEnds uses the
+                    // weaving beam's ends, not a sub-beam's from the BS09 recursion.
                     WarpEnds = Convert.ToDouble(dwBSSATZ["BSFDZ"].ToString());
+                    WarpBeamEnds11 = Convert.ToInt16((dwBSSATZ["BSFDZ"].ToString()));
                 }
 
                 qu.Enqueue("WarpBeamEnds" + WarpBeamSeries);
@@ -1322,7 +1330,6 @@ namespace WPFExcelReport
                 qu.Enqueue("WarpBeamBase" + WarpBeamSeries);
                 qu.Enqueue("BSFAKTOR");
 
-                WarpBeamEnds11 = Convert.ToInt16((dwBSSATZ["BSFDZ"].ToString()));
                 FillInCellbyQueue(qu, dwBSSATZ);
                 strBSSRFNR1 = dwBSSATZ["BSSRFNR"].ToString(); ;
             }
@@ -1543,6 +1550,7 @@ namespace WPFExcelReport
             catch (Exception e)
             {
                 Tracer.Error(e.StackTrace, e);
+                exAgent.Close();
             }
             return filename;
         }

@@ -83,7 +83,7 @@ namespace WPFExcelReport.Tests
         }
 
         /// <summary>Runs the report as ArticleTechnic.GenerateReport does and reads the written sheet back.</summary>
-        private ISheet WriteReport(string company, string format)
+        private ISheet WriteReport(string company, string format, Action<DataSet> change = null)
         {
             var dic = new Dictionary<string, object>
             {
@@ -92,7 +92,9 @@ namespace WPFExcelReport.Tests
                 ["ExcelFile"] = @"HLT\HLTStandard.xls", ["FORMAT"] = format,
             };
             File.Delete(Written);
-            var report = new GreigeMasterReport(dic) { dsSource = LoadArticle(), exAgent = new FinishMasterData(dic).exAgent };
+            DataSet set = LoadArticle();
+            change?.Invoke(set);
+            var report = new GreigeMasterReport(dic) { dsSource = set, exAgent = new FinishMasterData(dic).exAgent };
             report.WriteExcelReport("DirectPrint");
             using (var stream = File.OpenRead(Written))
                 return new HSSFWorkbook(stream).GetSheetAt(0);
@@ -120,7 +122,7 @@ namespace WPFExcelReport.Tests
             {
                 (2, 3, "HL1001"), (3, 3, "RED"), (3, 19, "红色需对样，批差小于4级"), (4, 3, "柔软整理"), (4, 15, "棉100%"),
                 (5, 3, "TW2/1"), (5, 11, "2/1右斜纹"), (5, 19, "斜纹向右"), (6, 3, "P8"), (6, 11, "八页顺穿"),
-                (11, 15, "左平边+右平边"), (11, 9, "56"), (11, 3, "2056"), (13, 3, "SEL1"), (14, 27, "32"),
+                (11, 15, "左平边+右平边"), (11, 9, "56"), (11, 3, "4056"), (13, 3, "SEL1"), (14, 27, "32"),
                 (15, 3, "A20B28"), (15, 19, "48"), (16, 4, "40"), (16, 7, "20"),
                 (12, 3, "117.93"), (12, 9, "41.9"), (12, 15, "110.42"), (373, 11, "3.5"), (395, 34, "2"),
                 (400, 8, "HL1001.01"), (400, 25, "4000"), (400, 31, "上浆率10%"), (401, 12, "A40B20"), (401, 29, "经向红白间隔"),
@@ -132,6 +134,18 @@ namespace WPFExcelReport.Tests
             Assert.Equal("HL-EM-B-06", sheet.Header.Right.Trim());
             // HLT hides only the first row
             Assert.Equal(new[] { true, false, false }, new[] { 1, 49, 404 }.Select(r => Hidden(sheet, r)));
+        }
+
+        [Fact]
+        public void ShortWeftPatternOrBeamWithoutAccessoryRowsStillGiveTheSheet()
+        {
+            ISheet sheet = WriteReport("HLT", "产品工艺", set =>
+            {
+                set.Tables["WTSCHUSS"].Rows[0]["WTSSCHUSS02"] = new byte[0];
+                set.Tables["BHSATZ"].Clear();
+            });
+            // the weft pattern cell keeps the pattern's name; the beam and everything after it still written
+            Assert.Equal(new[] { "黑红排花", "4056", "HL1001.01-1" }, new[] { (15, 3), (11, 3), (402, 8) }.Select(c => Cell(sheet, c.Item1, c.Item2)));
         }
 
         [Fact]
