@@ -1283,8 +1283,8 @@ namespace WPFExcelReport
                     // The file is deleted before writing. If WriteXml then fails, the file is
                     // gone.
                     File.Delete(xmlPath);
-                    setSET.WriteXml(xmlPath);
                 }
+                setSET.WriteXml(xmlPath);
 
             }
             catch (System.Exception ex)
@@ -1602,9 +1602,9 @@ namespace WPFExcelReport
             catch (System.Exception ex)
             {
                 ReflectionStudio.Core.Events.Tracer.Error(ex.StackTrace, ex);
+                // A later insert or update that threw leaves the article not fully saved.
+                return false;
             }
-            // Once the checks above pass, true is returned even if a later insert threw and was
-            // only logged.
             return true ;
         }
 

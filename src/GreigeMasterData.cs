@@ -260,6 +260,8 @@ namespace WPFExcelReport
             catch (Exception ex)
             {
                 Tracer.Error(ex.StackTrace, ex);
+                // Rethrown, as by the other writes SaveWASTAMM makes, so that it does not report the article as saved.
+                throw;
             }
             return retVal;
         }
@@ -277,6 +279,7 @@ namespace WPFExcelReport
             catch (Exception ex)
             {
                 Tracer.Error(ex.StackTrace, ex);
+                throw;
             }
         }
 
@@ -292,6 +295,7 @@ namespace WPFExcelReport
             catch (Exception ex)
             {
                 Tracer.Error(ex.StackTrace, ex);
+                throw;
             }
             return retVal;
         }
@@ -308,6 +312,7 @@ namespace WPFExcelReport
             catch (Exception ex)
             {
                 Tracer.Error(ex.StackTrace, ex);
+                throw;
             }
             return retVal;
         }
@@ -323,6 +328,7 @@ namespace WPFExcelReport
             catch (Exception ex)
             {
                 Tracer.Error(ex.StackTrace, ex);
+                throw;
             }
         }
 
@@ -342,6 +348,7 @@ namespace WPFExcelReport
             catch (Exception ex)
             {
                 Tracer.Error(ex.StackTrace, ex);
+                throw;
             }
             return retVal;
         }
@@ -384,6 +391,7 @@ namespace WPFExcelReport
             catch (Exception ex)
             {
                 Tracer.Error(ex.StackTrace, ex);
+                throw;
             }
             return retVal;
         }
@@ -407,6 +415,7 @@ namespace WPFExcelReport
             catch (Exception ex)
             {
                 Tracer.Error(ex.StackTrace, ex);
+                throw;
             }
         }
 

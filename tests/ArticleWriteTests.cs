@@ -98,6 +98,14 @@ namespace WPFExcelReport.Tests
         }
 
         [Fact]
+        public void SaveWhoseDatabaseWriteFailsIsNotReportedAsSaved()
+        {
+            db.Proxy.RunCommand("CREATE TRIGGER WTGEW_FULL BEFORE INSERT ON WTGEW WHEN NEW.WTGART LIKE 'HL7007%' BEGIN SELECT RAISE(ABORT, 'disk full'); END",
+                new Dictionary<string, object>());
+            Assert.False(Article().SaveWASTAMM(Create("HL7007"), "RED", "F01"));
+        }
+
+        [Fact]
         public void WeftYarnsSavedLoadWithTheColourway()
         {
             DataTable weft = Load("HL1001", "BLU").Tables["WASTGA"];
