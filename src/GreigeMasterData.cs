@@ -247,108 +247,60 @@ namespace WPFExcelReport
             return retVal;
         }
 
+        // The writes SaveWASTAMM makes, from here to UpdateWDECK, leave a failure to it: it logs it and reports the save as failed.
         /// <summary>Writes the article row, in the plant and department of the dispo row (WERK, ABT), and gives it back as stored.</summary>
         public DataSet InsertWASTAMM(DataRow dwWASTAMM, DataRow dwDispo)
         {
             DataSet retVal = new DataSet();
-            try
-            {
-                this.InsertRow("WASTAMM", dwWASTAMM, "WAWERK", dwDispo["WERK"], "WAABT", dwDispo["ABT"]);
-                retVal.Merge(this.ReadTable("WASTAMM", "WAMANDANT", dwWASTAMM["WAMANDANT"].ToString(),
-                    "WAART", dwWASTAMM["WAART"].ToString(), "WAVAR", dwWASTAMM["WAVAR"].ToString()));
-            }
-            catch (Exception ex)
-            {
-                Tracer.Error(ex.StackTrace, ex);
-                // Rethrown, as by the other writes SaveWASTAMM makes, so that it does not report the article as saved.
-                throw;
-            }
+            this.InsertRow("WASTAMM", dwWASTAMM, "WAWERK", dwDispo["WERK"], "WAABT", dwDispo["ABT"]);
+            retVal.Merge(this.ReadTable("WASTAMM", "WAMANDANT", dwWASTAMM["WAMANDANT"].ToString(),
+                "WAART", dwWASTAMM["WAART"].ToString(), "WAVAR", dwWASTAMM["WAVAR"].ToString()));
             return retVal;
         }
 
         /// <summary>Registers the weave in SDDAT (SDSA '0109', key "00" + weave padded to 21 + "V") when it is not there yet.</summary>
         public void InsertWABIND(string wabind)
         {
-            try
-            {
-                string key = "00" + Left(wabind + "                         ", 21) + "V";
-                if (this.ReadTable("SDDAT", "SDSA", "0109", "SDKEY", key).Rows.Count > 0) return;
-                // The description, read from the second character on, is the weave's name.
-                this.InsertRow("SDDAT", null, "SDSA", "0109", "SDKEY", key, "SDDATEN", " " + wabind.Trim());
-            }
-            catch (Exception ex)
-            {
-                Tracer.Error(ex.StackTrace, ex);
-                throw;
-            }
+            string key = "00" + Left(wabind + "                         ", 21) + "V";
+            if (this.ReadTable("SDDAT", "SDSA", "0109", "SDKEY", key).Rows.Count > 0) return;
+            // The description, read from the second character on, is the weave's name.
+            this.InsertRow("SDDAT", null, "SDSA", "0109", "SDKEY", key, "SDDATEN", " " + wabind.Trim());
         }
 
         public DataSet InsertWTGEW(DataRow dwWTGEW)
         {
             DataSet retVal = new DataSet();
-            try
-            {
-                this.InsertRow("WTGEW", dwWTGEW);
-                retVal.Merge(this.ReadTable("WTGEW", "WTGMANDANT", dwWTGEW["WTGMANDANT"].ToString(),
-                    "WTGART", dwWTGEW["WTGART"].ToString(), "WTGVAR", dwWTGEW["WTGVAR"].ToString()));
-            }
-            catch (Exception ex)
-            {
-                Tracer.Error(ex.StackTrace, ex);
-                throw;
-            }
+            this.InsertRow("WTGEW", dwWTGEW);
+            retVal.Merge(this.ReadTable("WTGEW", "WTGMANDANT", dwWTGEW["WTGMANDANT"].ToString(),
+                "WTGART", dwWTGEW["WTGART"].ToString(), "WTGVAR", dwWTGEW["WTGVAR"].ToString()));
             return retVal;
         }
 
         public DataSet InsertWASTPASS(DataRow dwWASTPASS)
         {
             DataSet retVal = new DataSet();
-            try
-            {
-                this.InsertRow("WASTPASS", dwWASTPASS);
-                retVal.Merge(this.ReadTable("WASTPASS", "WSPMANDANT", dwWASTPASS["WSPMANDANT"].ToString(), "WSPART", dwWASTPASS["WSPART"].ToString(),
-                    "WSPVAR", dwWASTPASS["WSPVAR"].ToString(), "WSPPOS", dwWASTPASS["WSPPOS"]));
-            }
-            catch (Exception ex)
-            {
-                Tracer.Error(ex.StackTrace, ex);
-                throw;
-            }
+            this.InsertRow("WASTPASS", dwWASTPASS);
+            retVal.Merge(this.ReadTable("WASTPASS", "WSPMANDANT", dwWASTPASS["WSPMANDANT"].ToString(), "WSPART", dwWASTPASS["WSPART"].ToString(),
+                "WSPVAR", dwWASTPASS["WSPVAR"].ToString(), "WSPPOS", dwWASTPASS["WSPPOS"]));
             return retVal;
         }
 
         /// <summary>Registers the draft number in WTPASS when it is not there yet.</summary>
         public void InsertWTPASS(string passNumber)
         {
-            try
-            {
-                if (this.ReadTable("WTPASS", "WTPMANDANT", MANDANT, "WTPPASSNR", passNumber).Rows.Count > 0) return;
-                this.InsertRow("WTPASS", null, "WTPMANDANT", MANDANT, "WTPPASSNR", passNumber);
-            }
-            catch (Exception ex)
-            {
-                Tracer.Error(ex.StackTrace, ex);
-                throw;
-            }
+            if (this.ReadTable("WTPASS", "WTPMANDANT", MANDANT, "WTPPASSNR", passNumber).Rows.Count > 0) return;
+            this.InsertRow("WTPASS", null, "WTPMANDANT", MANDANT, "WTPPASSNR", passNumber);
         }
 
         /// <summary>Writes every colour and finish row of the table and gives them back as stored.</summary>
         public DataSet InsertWAFARBEN(DataTable tbWAFARBEN)
         {
             DataSet retVal = new DataSet();
-            try
+            foreach (DataRow dwWAFARBEN in tbWAFARBEN.Rows)
             {
-                foreach (DataRow dwWAFARBEN in tbWAFARBEN.Rows)
-                {
-                    this.InsertRow("WAFARBEN", dwWAFARBEN);
-                    retVal.Merge(this.ReadTable("WAFARBEN", "WAFMANDANT", dwWAFARBEN["WAFMANDANT"].ToString(), "WAFART", dwWAFARBEN["WAFART"].ToString(),
-                        "WAFVAR", dwWAFARBEN["WAFVAR"].ToString(), "WAFZUART", dwWAFARBEN["WAFZUART"].ToString(), "WAFZUSATZ", dwWAFARBEN["WAFZUSATZ"].ToString()));
-                }
-            }
-            catch (Exception ex)
-            {
-                Tracer.Error(ex.StackTrace, ex);
-                throw;
+                this.InsertRow("WAFARBEN", dwWAFARBEN);
+                retVal.Merge(this.ReadTable("WAFARBEN", "WAFMANDANT", dwWAFARBEN["WAFMANDANT"].ToString(), "WAFART", dwWAFARBEN["WAFART"].ToString(),
+                    "WAFVAR", dwWAFARBEN["WAFVAR"].ToString(), "WAFZUART", dwWAFARBEN["WAFZUART"].ToString(), "WAFZUSATZ", dwWAFARBEN["WAFZUSATZ"].ToString()));
             }
             return retVal;
         }
@@ -360,63 +312,47 @@ namespace WPFExcelReport
         public DataSet UpdateVA0710(DataTable tbWAFARBEN, DataRow dwWASTAMM, DataRow dwVAART, DataRow dwVAFARBEN, string color, string finish)
         {
             DataSet retVal = new DataSet();
-            try
-            {
-                orlReadCommand = OracleDB.CreateCommand();
-                orlReadCommand.CommandText = "UPDATE VAART SET VAAPART=:VAAPART, VAAPVAR=:VAAPVAR WHERE VAAMANDANT=:VAAMANDANT AND VAAKOLL=:VAAKOLL AND VAAART=:VAAART";
-                orlReadCommand.Parameters.Add("VAAPART", OracleType.NVarChar).Value = dwWASTAMM["WAART"];
-                orlReadCommand.Parameters.Add("VAAPVAR", OracleType.NVarChar).Value = dwWASTAMM["WAVAR"];
-                orlReadCommand.Parameters.Add("VAAMANDANT", OracleType.NVarChar).Value = dwVAART["VAAMANDANT"];
-                orlReadCommand.Parameters.Add("VAAKOLL", OracleType.NVarChar).Value = dwVAART["VAAKOLL"];
-                orlReadCommand.Parameters.Add("VAAART", OracleType.NVarChar).Value = dwVAART["VAAART"];
-                Connect2Proxy(orlReadCommand);
-                retVal.Merge(this.ReadTable("VAART", "VAAMANDANT", dwVAART["VAAMANDANT"].ToString(), "VAAKOLL", dwVAART["VAAKOLL"].ToString(),
-                    "VAAART", dwVAART["VAAART"].ToString()));
+            orlReadCommand = OracleDB.CreateCommand();
+            orlReadCommand.CommandText = "UPDATE VAART SET VAAPART=:VAAPART, VAAPVAR=:VAAPVAR WHERE VAAMANDANT=:VAAMANDANT AND VAAKOLL=:VAAKOLL AND VAAART=:VAAART";
+            orlReadCommand.Parameters.Add("VAAPART", OracleType.NVarChar).Value = dwWASTAMM["WAART"];
+            orlReadCommand.Parameters.Add("VAAPVAR", OracleType.NVarChar).Value = dwWASTAMM["WAVAR"];
+            orlReadCommand.Parameters.Add("VAAMANDANT", OracleType.NVarChar).Value = dwVAART["VAAMANDANT"];
+            orlReadCommand.Parameters.Add("VAAKOLL", OracleType.NVarChar).Value = dwVAART["VAAKOLL"];
+            orlReadCommand.Parameters.Add("VAAART", OracleType.NVarChar).Value = dwVAART["VAAART"];
+            Connect2Proxy(orlReadCommand);
+            retVal.Merge(this.ReadTable("VAART", "VAAMANDANT", dwVAART["VAAMANDANT"].ToString(), "VAAKOLL", dwVAART["VAAKOLL"].ToString(),
+                "VAAART", dwVAART["VAAART"].ToString()));
 
-                orlReadCommand = OracleDB.CreateCommand();
-                orlReadCommand.CommandText = "UPDATE VAFARBEN SET VAFPART=:VAFPART, VAFPVAR=:VAFPVAR, VAFFFARBE=:VAFFFARBE, VAFBESCHICH=:VAFBESCHICH "
-                    + "WHERE VAFMANDANT=:VAFMANDANT AND VAFKOLL=:VAFKOLL AND VAFART=:VAFART AND VAFFARBE=:VAFFARBE";
-                orlReadCommand.Parameters.Add("VAFPART", OracleType.NVarChar).Value = dwWASTAMM["WAART"];
-                orlReadCommand.Parameters.Add("VAFPVAR", OracleType.NVarChar).Value = dwWASTAMM["WAVAR"];
-                orlReadCommand.Parameters.Add("VAFFFARBE", OracleType.NVarChar).Value = color;
-                orlReadCommand.Parameters.Add("VAFBESCHICH", OracleType.NVarChar).Value = finish;
-                orlReadCommand.Parameters.Add("VAFMANDANT", OracleType.NVarChar).Value = dwVAFARBEN["VAFMANDANT"];
-                orlReadCommand.Parameters.Add("VAFKOLL", OracleType.NVarChar).Value = dwVAFARBEN["VAFKOLL"];
-                orlReadCommand.Parameters.Add("VAFART", OracleType.NVarChar).Value = dwVAFARBEN["VAFART"];
-                orlReadCommand.Parameters.Add("VAFFARBE", OracleType.NVarChar).Value = dwVAFARBEN["VAFFARBE"];
-                Connect2Proxy(orlReadCommand);
-                retVal.Merge(this.ReadTable("VAFARBEN", "VAFMANDANT", dwVAFARBEN["VAFMANDANT"].ToString(), "VAFKOLL", dwVAFARBEN["VAFKOLL"].ToString(),
-                    "VAFART", dwVAFARBEN["VAFART"].ToString(), "VAFFARBE", dwVAFARBEN["VAFFARBE"].ToString()));
-            }
-            catch (Exception ex)
-            {
-                Tracer.Error(ex.StackTrace, ex);
-                throw;
-            }
+            orlReadCommand = OracleDB.CreateCommand();
+            orlReadCommand.CommandText = "UPDATE VAFARBEN SET VAFPART=:VAFPART, VAFPVAR=:VAFPVAR, VAFFFARBE=:VAFFFARBE, VAFBESCHICH=:VAFBESCHICH "
+                + "WHERE VAFMANDANT=:VAFMANDANT AND VAFKOLL=:VAFKOLL AND VAFART=:VAFART AND VAFFARBE=:VAFFARBE";
+            orlReadCommand.Parameters.Add("VAFPART", OracleType.NVarChar).Value = dwWASTAMM["WAART"];
+            orlReadCommand.Parameters.Add("VAFPVAR", OracleType.NVarChar).Value = dwWASTAMM["WAVAR"];
+            orlReadCommand.Parameters.Add("VAFFFARBE", OracleType.NVarChar).Value = color;
+            orlReadCommand.Parameters.Add("VAFBESCHICH", OracleType.NVarChar).Value = finish;
+            orlReadCommand.Parameters.Add("VAFMANDANT", OracleType.NVarChar).Value = dwVAFARBEN["VAFMANDANT"];
+            orlReadCommand.Parameters.Add("VAFKOLL", OracleType.NVarChar).Value = dwVAFARBEN["VAFKOLL"];
+            orlReadCommand.Parameters.Add("VAFART", OracleType.NVarChar).Value = dwVAFARBEN["VAFART"];
+            orlReadCommand.Parameters.Add("VAFFARBE", OracleType.NVarChar).Value = dwVAFARBEN["VAFFARBE"];
+            Connect2Proxy(orlReadCommand);
+            retVal.Merge(this.ReadTable("VAFARBEN", "VAFMANDANT", dwVAFARBEN["VAFMANDANT"].ToString(), "VAFKOLL", dwVAFARBEN["VAFKOLL"].ToString(),
+                "VAFART", dwVAFARBEN["VAFART"].ToString(), "VAFFARBE", dwVAFARBEN["VAFFARBE"].ToString()));
             return retVal;
         }
 
         /// <summary>Points the sales position's coverage row (WDECK) at the new greige article and variant.</summary>
         public void UpdateWDECK(DataRow dwWDECK, DataRow dwWASTAMM)
         {
-            try
+            orlReadCommand = OracleDB.CreateCommand();
+            orlReadCommand.CommandText = "UPDATE WDECK SET WDART=:WDART, WDVAR=:WDVAR WHERE WDMANDANT=:WDMANDANT AND WDSA=:WDSA AND WDUPOS=:WDUPOS "
+                + " AND WDAUFKRS=:WDAUFKRS AND WDAUFLFD=:WDAUFLFD AND WDAUFPOS=:WDAUFPOS";
+            orlReadCommand.Parameters.Add("WDART", OracleType.NVarChar).Value = dwWASTAMM["WAART"];
+            orlReadCommand.Parameters.Add("WDVAR", OracleType.NVarChar).Value = dwWASTAMM["WAVAR"];
+            foreach (string key in new[] { "WDMANDANT", "WDSA", "WDUPOS", "WDAUFKRS", "WDAUFLFD", "WDAUFPOS" })
             {
-                orlReadCommand = OracleDB.CreateCommand();
-                orlReadCommand.CommandText = "UPDATE WDECK SET WDART=:WDART, WDVAR=:WDVAR WHERE WDMANDANT=:WDMANDANT AND WDSA=:WDSA AND WDUPOS=:WDUPOS "
-                    + " AND WDAUFKRS=:WDAUFKRS AND WDAUFLFD=:WDAUFLFD AND WDAUFPOS=:WDAUFPOS";
-                orlReadCommand.Parameters.Add("WDART", OracleType.NVarChar).Value = dwWASTAMM["WAART"];
-                orlReadCommand.Parameters.Add("WDVAR", OracleType.NVarChar).Value = dwWASTAMM["WAVAR"];
-                foreach (string key in new[] { "WDMANDANT", "WDSA", "WDUPOS", "WDAUFKRS", "WDAUFLFD", "WDAUFPOS" })
-                {
-                    orlReadCommand.Parameters.Add(key, OracleType.NVarChar).Value = dwWDECK[key];
-                }
-                Connect2Proxy(orlReadCommand);
+                orlReadCommand.Parameters.Add(key, OracleType.NVarChar).Value = dwWDECK[key];
             }
-            catch (Exception ex)
-            {
-                Tracer.Error(ex.StackTrace, ex);
-                throw;
-            }
+            Connect2Proxy(orlReadCommand);
         }
 
         /// <summary>Links the beam (BSFARB row) to the colourway (WAFARBEN row) at the colourway's next position, factor 1.</summary>
