@@ -108,20 +108,20 @@ namespace WPFExcelReport
             DataSet getSet4WAFARBEN = new DataSet();
             System.Data.DataTable dtValue = null;
 
+            string codeWANEUB;
             string codeWAART;
-            string codeWAVAR;
-            string TrisRela = "  ";
-            codeWAART = dwWASTAMM["WANEUB"].ToString();
-            codeWAVAR = dwWASTAMM["WAART"].ToString();
-            TrisRela = dwWASTAMM["WAVAR"].ToString();
+            string codeWAVAR = "  ";
+            codeWANEUB = dwWASTAMM["WANEUB"].ToString();
+            codeWAART = dwWASTAMM["WAART"].ToString();
+            codeWAVAR = dwWASTAMM["WAVAR"].ToString();
 
             try
             {
                 OracleCommand sqlQuery = OracleDB.CreateCommand();
                 sqlQuery.CommandText = "SELECT * FROM WASTAMM WHERE WAART = :WAART AND WAVAR=:WAVAR" +
                     " ORDER BY 1,2,3,4";
-                sqlQuery.Parameters.Add("WAART", OracleType.NVarChar).Value = codeWAVAR;
-                sqlQuery.Parameters.Add("WAVAR", OracleType.NVarChar).Value = TrisRela;
+                sqlQuery.Parameters.Add("WAART", OracleType.NVarChar).Value = codeWAART;
+                sqlQuery.Parameters.Add("WAVAR", OracleType.NVarChar).Value = codeWAVAR;
                 set = this.Connect2Proxy(sqlQuery);
                 if (set.Tables.Count > 0)
                 {
@@ -608,16 +608,16 @@ namespace WPFExcelReport
 
             try
             {
-                string codeWAART = dwWASTAMM["WANEUB"].ToString();
-                string codeWAVAR = dwWASTAMM["WAART"].ToString().Trim();
+                string codeWANEUB = dwWASTAMM["WANEUB"].ToString();
+                string codeWAART = dwWASTAMM["WAART"].ToString().Trim();
 
                 OracleCommand sqlQuery = OracleDB.CreateCommand();
                 sqlQuery.CommandText = "SELECT WAART,WAVAR,WABEZ,WARBEM FROM WASTAMM WHERE WAART LIKE :WAART "
                     +" AND WANEUB=:WANEUB ORDER BY 1,2,3,4";
                 // The value is wrapped in % on both sides, so an empty WAART matches every article
                 // of that WANEUB.
-                sqlQuery.Parameters.Add("WAART", OracleType.NVarChar).Value = "%" + codeWAVAR + "%";
-                sqlQuery.Parameters.Add("WANEUB", OracleType.NVarChar).Value = codeWAART;
+                sqlQuery.Parameters.Add("WAART", OracleType.NVarChar).Value = "%" + codeWAART + "%";
+                sqlQuery.Parameters.Add("WANEUB", OracleType.NVarChar).Value = codeWANEUB;
                 set = this.Connect2Proxy(sqlQuery);
                 if (set.Tables.Count > 0)
                 {
