@@ -194,7 +194,7 @@ namespace WPFExcelReport
     /// </summary>
     private void btnQuery_Click(object sender, EventArgs e)
     {
-      string strArticle = txtArticle.Text.ToString();
+      string strArticle = txtArticle.Text;
       SetUI.Tables["ARTICLE"].Clear();
       SetUI.Merge(m_Data.LoadWAASTAMM(UserID, strArticle));
       SetUI.AcceptChanges();
@@ -366,10 +366,9 @@ namespace WPFExcelReport
           dt.AcceptChanges();
         }
 
-        DataRow dr1, dr2;
-        foreach (object o in dsSource.Tables["BSSATZ"].Rows)
+        DataRow dr1;
+        foreach (DataRow dr2 in dsSource.Tables["BSSATZ"].Rows)
         {
-          dr2 = (DataRow)o;
           dr1 = dt.Rows.Add();
           dr1["PatternTable"]     = "WTSAER";
           dr1["PatternType"]      = "WarpPattern";
@@ -378,9 +377,8 @@ namespace WPFExcelReport
         }
         textBox1.Text = "已读经纱排花信息";
 
-        foreach (object o in dsSource.Tables["WASTKE"].Rows)
+        foreach (DataRow dr2 in dsSource.Tables["WASTKE"].Rows)
         {
-          dr2 = (DataRow)o;
           dr1 = dt.Rows.Add();
           dr1["PatternTable"]     = "WTLEIST";
           dr1["PatternType"]      = "SelvageLeftPattern";
@@ -396,9 +394,8 @@ namespace WPFExcelReport
         textBox1.Text = "已布边轴信息";
 
 
-        foreach (object o in dsSource.Tables["WASTAMM"].Rows)
+        foreach (DataRow dr2 in dsSource.Tables["WASTAMM"].Rows)
         {
-          dr2 = (DataRow)o;
           dr1 = dt.Rows.Add();
           dr1["PatternTable"]     = "SDDAT";
           dr1["PatternType"]      = "WeaveRepeat";
@@ -413,9 +410,8 @@ namespace WPFExcelReport
         }
         textBox1.Text = "已读取穿综插筘信息";
 
-        foreach (object o in dsSource.Tables["WTGEW"].Rows)
+        foreach (DataRow dr2 in dsSource.Tables["WTGEW"].Rows)
         {
-          dr2 = (DataRow)o;
           dr1 = dt.Rows.Add();
           dr1["PatternTable"]     = "WTSCHUSS";
           dr1["PatternType"]      = "WeftPattern";
@@ -424,9 +420,8 @@ namespace WPFExcelReport
         }
         textBox1.Text = "已读取纬向排花信息";
 
-        foreach (object o in dsSource.Tables["WASTPASS"].Rows)
+        foreach (DataRow dr2 in dsSource.Tables["WASTPASS"].Rows)
         {
-          dr2 = (DataRow)o;
           dr1 = dt.Rows.Add();
           dr1["PatternTable"]     = "WTPASS";
           dr1["PatternType"]      = "DraftingNumber";

@@ -90,9 +90,8 @@ namespace WPFExcelReport
 
             qu.Clear();
             int i = 0;
-            foreach (var selvage in selvages)
+            foreach (DataRow dw in selvages)
             {
-                DataRow dw = selvage as DataRow;
                 if (i < 1)
                 {
                     i++;
@@ -125,9 +124,8 @@ namespace WPFExcelReport
             selvages = selvages.Distinct();
             qu.Clear();
             i = 0;
-            foreach (var selvage in selvages)
+            foreach (DataRow dw in selvages)
             {
-                DataRow dw = selvage as DataRow;
                 if (i < 1)
                 {
                     i++;
@@ -557,9 +555,9 @@ namespace WPFExcelReport
 
                 }
                 qu.Enqueue("WWAGGART" + YarnPos);
-                qu.Enqueue(Yarn.ToString() + Environment.NewLine + AddInfos);
+                qu.Enqueue(Yarn + Environment.NewLine + AddInfos);
                 qu.Enqueue("WAGGART" + YarnPos);
-                qu.Enqueue(Yarn.ToString());
+                qu.Enqueue(Yarn);
                 qu.Enqueue("WeftYarnDes" + YarnPos);
                 qu.Enqueue(GetYarnDes(dsSource.Tables["GSCOLOR"], Yarn));
                 WYarngg = v.TtlBAGKGNET.ToString();
@@ -649,9 +647,9 @@ namespace WPFExcelReport
                     AddInfos = GetGB2312Value(GSDATs[0]["GSGARNBEZ"].ToString().TrimEnd());
                 }
                 qu.Enqueue("WarpYarn" + YarnPos);
-                qu.Enqueue(Yarn.ToString());
+                qu.Enqueue(Yarn);
                 qu.Enqueue("WWarpYarn" + YarnPos);
-                qu.Enqueue(Yarn.ToString() + Environment.NewLine + AddInfos);
+                qu.Enqueue(Yarn + Environment.NewLine + AddInfos);
                 qu.Enqueue("WarpYarnDes" + YarnPos);
                 qu.Enqueue(GetYarnDes(dsSource.Tables["GSCOLOR"], Yarn));
                 string YarnNet = v.TtlBAGKGNET.ToString();
@@ -713,7 +711,7 @@ namespace WPFExcelReport
                 strHM = v.Yarn.YarnArticle.ToString().Trim() + "/" + v.Yarn.YarnVar.ToString().Trim();
                 Yarn = GetGB2312Value(Yarn);
                 qu.Enqueue("WarpYarn" + YarnPos);
-                qu.Enqueue(Yarn.ToString());
+                qu.Enqueue(Yarn);
                 qu.Enqueue("WarpYarnDes" + YarnPos);
                 qu.Enqueue(GetYarnDes(dsSource.Tables["GSCOLOR"], Yarn));
                 string YarnNet = v.TtlBAGKGNET.ToString();
@@ -863,7 +861,7 @@ namespace WPFExcelReport
                 //query WEAVEPATTERN.FN
                 setWEAVEPATTERN = dtAM.QueryWeave(dsWeaveSource, weaveType, draftNumber);
 
-                ((DataSet)setSource).Merge(setWEAVEPATTERN);
+                setSource.Merge(setWEAVEPATTERN);
 
                 int pegRow = 29;
                 int colNo = 3;
@@ -872,7 +870,7 @@ namespace WPFExcelReport
 
                 // FN is sorted descending, so the highest FN lands on row 30 and later rows follow
                 // down. Columns 4-19 hold PG01-PG16.
-                var rows = setSource.PEGPLAN.AsEnumerable().Cast<DataRow>().OrderByDescending(dwTemp => dwTemp["FN"]);
+                var rows = setSource.PEGPLAN.AsEnumerable().OrderByDescending(dwTemp => dwTemp["FN"]);
 
                 foreach (DataRow dw in rows)
                 {
@@ -893,7 +891,7 @@ namespace WPFExcelReport
                 //Drafting FN
                 colNo = 23;		//W(23)
                 pegRow = 29;
-                rows = setSource.DRAFTING.AsEnumerable().Cast<DataRow>().OrderByDescending(dwTemp => dwTemp["FN"]);
+                rows = setSource.DRAFTING.AsEnumerable().OrderByDescending(dwTemp => dwTemp["FN"]);
 
                 // Every drafting row moves one column right from X, with D01-D16 in rows 30-45.
                 // Row 29, column 24 ends up with the last row's DFADES.
@@ -1492,7 +1490,7 @@ namespace WPFExcelReport
 
                 // The repeat length goes to WTBSRAPP plus the last two characters of PatternField,
                 // which is the beam series. If several rows matched, the last row's value is used.
-                strPatt = "WTBSRAPP" + Right(PatternField, 2).ToString();
+                strPatt = "WTBSRAPP" + Right(PatternField, 2);
                 exAgent.SetCellValue(strPatt, WTSSRAPP, true);
             }
             catch (Exception e)
