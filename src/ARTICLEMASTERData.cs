@@ -55,7 +55,6 @@ namespace WPFExcelReport
         {
             DataSet retVal = new DataSet();
             DataSet set = new DataSet();
-            DataSet getSet4WAFARBEN = new DataSet();
             System.Data.DataTable dtValue = null;
 
             try
@@ -73,7 +72,6 @@ namespace WPFExcelReport
                     dtValue.TableName = "WAFARBEN";
                     byte[] sourceBytes;
                     string strGB;
-                    string zusatz = "";
                     string F_Name = "";
                     // Text columns hold GB2312 bytes that came back as Latin-1 characters.
                     // ISO-8859-1 maps each character in 0x00-0xFF to exactly one byte, so encoding
@@ -105,7 +103,6 @@ namespace WPFExcelReport
         {
             DataSet retVal = new DataSet();
             DataSet set = new DataSet();
-            DataSet getSet4WAFARBEN = new DataSet();
             System.Data.DataTable dtValue = null;
 
             string codeWANEUB;
@@ -147,7 +144,6 @@ namespace WPFExcelReport
         {
             DataSet retVal = new DataSet();
             DataSet set = new DataSet();
-            DataSet getSet4WAFARBEN = new DataSet();
             System.Data.DataTable dtValue = null;
 
             OracleCommand sqlQuery;
@@ -172,7 +168,6 @@ namespace WPFExcelReport
                     dtValue.TableName = "VKPOS";
                     retVal.Merge(set);
 
-                    string strGB = "";
 
                     DataSet setTemp;
                     // For each position, the VAART and VAFARBEN rows are merged in first, because
@@ -211,7 +206,6 @@ namespace WPFExcelReport
         {
             DataSet retVal = new DataSet();
             DataSet set = new DataSet();
-            DataSet getSet4WAFARBEN = new DataSet();
             System.Data.DataTable dtValue = null;
 
             try
@@ -258,7 +252,6 @@ namespace WPFExcelReport
         {
             DataSet retVal = new DataSet();
             DataSet set = new DataSet();
-            DataSet getSet4WAFARBEN = new DataSet();
             System.Data.DataTable dtValue = null;
 
             try
@@ -349,12 +342,9 @@ namespace WPFExcelReport
         {
             DataSet retVal = new DataSet();
             DataSet set = new DataSet();
-            DataSet getSet4WAFARBEN = new DataSet();
             System.Data.DataTable dtValue = null;
 
             OracleCommand sqlQuery;
-            byte[] sourceBytes;
-            string strGB;
 
             try
             {
@@ -366,8 +356,6 @@ namespace WPFExcelReport
                     dtValue = set.Tables[0];
                     dtValue.TableName = "GSDAT";
 
-                    string strENCode = "";
-                    string F_Name = "";
                     retVal.Merge(set);
                 }
                 ReflectionStudio.Core.Events.EventDispatcher.Instance.RaiseStatus("查询GSDAT完成", ReflectionStudio.Core.Events.StatusEventType.Cerate);
@@ -403,7 +391,6 @@ namespace WPFExcelReport
                     dtValue.TableName = "WTSCHUSS";
                     byte[] sourceBytes;
                     string strGB;
-                    string strENCode = "";
                     string F_Name = "";
                     foreach (System.Data.DataRow drV in dtValue.Rows)
                     {
@@ -457,7 +444,6 @@ namespace WPFExcelReport
                     dtValue.TableName = "WTSAER";
                     byte[] sourceBytes;
                     string strGB;
-                    string strENCode = "";
                     string F_Name = "";
                     foreach (System.Data.DataRow drV in dtValue.Rows)
                     {
@@ -603,7 +589,6 @@ namespace WPFExcelReport
         {
             DataSet retVal = new DataSet();
             DataSet set = new DataSet();
-            DataSet getSet4WAFARBEN = new DataSet();
             System.Data.DataTable dtValue = null;
 
             try
@@ -660,7 +645,6 @@ namespace WPFExcelReport
             OracleCommand sqlQuery;
             byte[] sourceBytes;
             string strGB;
-            string strENCode = "";
             string F_Name = "";
 
             try
@@ -672,7 +656,6 @@ namespace WPFExcelReport
                 {
                     dt = set.Tables[0];
                     dt.TableName = "GSCOLOR";
-                    strENCode = "";
                     F_Name = "";
                     foreach (System.Data.DataRow drV in dt.Rows)
                     {
@@ -1096,9 +1079,6 @@ namespace WPFExcelReport
         /// </summary>
         public void SaveBASTGA(DataSet setData)
         {
-            DataSet retVal = new DataSet();
-            DataSet set = new DataSet();
-            DataTable dt = null;
             try
             {
                 WarpMasterData warp = new WarpMasterData(this.OracleDB, proxy);
@@ -1124,9 +1104,6 @@ namespace WPFExcelReport
         /// </summary>
         public void SaveWASTGA(DataTable tbWASTGA = null)
         {
-            DataSet retVal = new DataSet();
-            DataSet set = new DataSet();
-            DataTable dt = null;
             try
             {
                 GreigeMasterData Greige = new GreigeMasterData(this.OracleDB, proxy, "        ");
