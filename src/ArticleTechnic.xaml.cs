@@ -598,8 +598,7 @@ namespace WPFExcelReport
 
     private void btnPrint_Click(object sender, RoutedEventArgs e)
     {
-      LongOperation lo = new LongOperation(this, "生成工艺表");
-      using (lo)
+      using (new LongOperation(this, "生成工艺表"))
       {
         string strFormat = this.cmbFormat.Text;
         if (dicParamater.ContainsKey("FORMAT")) { dicParamater["FORMAT"] = strFormat; }

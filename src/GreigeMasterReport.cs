@@ -291,13 +291,10 @@ namespace WPFExcelReport
 
         private void FillInWeftPattern(DataTable dtWTSCHUSS)
         {
-            Dictionary<string, string> PatternQuery = new Dictionary<string, string>();
-            PatternQuery = PatternMatrix(22, 40, true);
+            Dictionary<string, string> PatternQuery = PatternMatrix(22, 40, true);
 
             Array aryWRWR = Array.CreateInstance(typeof(Int32), 4, 698); //定义WS33_R数组
             Array ary = Array.CreateInstance(typeof(Int32), 22, 698); //定义WS33_P数组
-            string strKeyWord = "";
-            string strColorRepeats = "";
             Queue queWRWR = new Queue();
             Queue qu = new Queue();
 
@@ -345,7 +342,6 @@ namespace WPFExcelReport
             Array aryWRWR;
             Array ary;
             string strKeyWord = "";
-            string strColorRepeats = "";
 
             string WTSSCHUSS1 = "WTSSCHUSS01";
             b = (byte[])dwWTSCHUSS[WTSSCHUSS1];
@@ -577,12 +573,7 @@ namespace WPFExcelReport
             FillInCellbyQueue(qu);
 
             //计算纬排密
-            string g, q;
-            g = "";
-            q = "";
-            g = "Wdense";
-            q = Wdense.ToString();
-            exAgent.SetCellValue(g, q, true);
+            exAgent.SetCellValue("Wdense", Wdense.ToString(), true);
         }
 
         private void FillInWarpYarn(string TgaType, DataTable dtBastga)
@@ -669,10 +660,7 @@ namespace WPFExcelReport
             FillInCellbyQueue(qu);
 
             //计算经排密
-            string g, q;
-            g = "Jdense";
-            q = Jdense.ToString();
-            exAgent.SetCellValue(g, q, true);
+            exAgent.SetCellValue("Jdense", Jdense.ToString(), true);
         }
 
         private void FillInWarpYarnBS08(string TgaType, DataTable dtBastga)
@@ -731,10 +719,7 @@ namespace WPFExcelReport
             FillInCellbyQueue(qu);
 
             //计算经排密
-            string g, q;
-            g = "Jdense";
-            q = Jdense.ToString();
-            exAgent.SetCellValue(g, q, true);
+            exAgent.SetCellValue("Jdense", Jdense.ToString(), true);
         }
 
         /// <summary>
@@ -746,7 +731,6 @@ namespace WPFExcelReport
             try
             {
                 string fileSavePath = root;
-                string articlePath = "";
                 fileSavePath = "C:\\intex.w\\Report";
                 if (!Directory.Exists(fileSavePath)) Directory.CreateDirectory(fileSavePath);
                 fileSavePath = root;
@@ -918,14 +902,8 @@ namespace WPFExcelReport
 
         private void HideNullRow()
         {
-            int StartHideCount = 0;
-            int RowBegin = 1;
-            int RowEnd = 1;
             try
             {
-                StartHideCount = 0;
-                RowBegin = 1;
-                RowEnd = 1;
                 exAgent.HideRows(1, 1, 1, 1);
             }
             catch (Exception e)
@@ -1207,7 +1185,6 @@ namespace WPFExcelReport
             WarpBeamSeries = "";
             WeaveKey = "W_P";
             WeftKey = "W_R";
-            string WarpBeamPattern = "WeavingBeamPatternString";
             WarpBeamArticle = "";
             WarpBeamVar = "";
             WarpBeamColor = "";
@@ -1356,9 +1333,6 @@ namespace WPFExcelReport
             string DraftNumber;
             qu = new Queue();
             string PassField = "";
-            string WTPBEZ = "";
-            string DrInfo = "";
-            string DrScheme = "";
             DraftNumber = "";
             PassField = dwWASTPASS["WSPPOS"].ToString();
             PassField = Right("00" + Convert.ToInt16(PassField).ToString().Trim(), 2);
@@ -1388,17 +1362,13 @@ namespace WPFExcelReport
             strColorRepeats = "";
             strHol = "";
             strJ = "";
-            int JBegin, KBegin;
+            int JBegin;
             JBegin = 1;
-            KBegin = 1;
             Dictionary<string, string> PatternQuery = PatternMatrix(22, 40, true);
             Array aryWRWR = Array.CreateInstance(typeof(Int32), 4, 698);
             Array ary = Array.CreateInstance(typeof(Int32), 100, 698);
             string WTSSRAPP = "";
             Queue aryWRWRQueue = new Queue();
-            Queue aryQueue = new Queue();
-            int LenOfEmpty = 0;
-            BaseFunction GM = new BaseFunction();
             try
             {
                 DataTable WTSAERTableService = dsSource.Tables["WTSAER"].Clone();
@@ -1432,7 +1402,7 @@ namespace WPFExcelReport
                         {
                             string strWTBGARN = "WTBGARN" + h.ToString();
                             string strWTBFDZ = "WTBFDZ" + h.ToString();
-                            string strKeyWordWTBFDZ = "WarpYarnEnds" + GM.Right("00" + h.ToString(), 2);
+                            string strKeyWordWTBFDZ = "WarpYarnEnds" + Right("00" + h.ToString(), 2);
                             string strTmp = dwWTSAER[strWTBFDZ].ToString().Trim();
                             if (strTmp != "0")
                             {
@@ -1557,7 +1527,6 @@ namespace WPFExcelReport
         {
             string LocalExcelFile = ""; //本地Excel文件
             string filename = "";
-            string SharePathname = "/Technical/";
             try
             {
                 // LocalExcelFile is still empty when passed in. It receives the created file name
