@@ -28,7 +28,7 @@ namespace WPFExcelReport
         private string WANEUD = "";
         private string WAAENB = "";
         private string WAAEND = "";
-        private BaseFunction m_GM = new BaseFunction();
+        private BaseFunction m_Base = new BaseFunction();
         private string MultiRowTable = "WASTGA;WASTPASS;BASTGA;GASTGA;WTLEIST;BASTKE;";
         private int WarpBeamEnds11 = 0;	//WS31宽度
         private int TotalEnds = 0; 	    //总经根数 = 11宽度+选边根数
@@ -517,7 +517,7 @@ namespace WPFExcelReport
 
         private void FillInWeftYarn(string TgaType, DataTable dtWastga)
         {
-            string strGart, strGvar, Yarn, WYarngg;
+            string strGart, strGvar, Yarn, YarnNet;
             string strHM = "";
 
             // Groups weft rows by article, variant, colour and sequence position. Net, gross and
@@ -556,15 +556,15 @@ namespace WPFExcelReport
                 qu.Enqueue(Yarn);
                 qu.Enqueue("WeftYarnDes" + YarnPos);
                 qu.Enqueue(GetYarnDes(dsSource.Tables["GSCOLOR"], Yarn));
-                WYarngg = v.TtlBAGKGNET.ToString();
-                string Tbwaktm = v.TtlBAGKGBRUT.ToString();
+                YarnNet = v.TtlBAGKGNET.ToString();
+                string YarnGross = v.TtlBAGKGBRUT.ToString();
                 string TtlEnds = v.TtlEnds.ToString();
                 string MaxWastage = v.MaxWastage.ToString();
                 Wdense += ComputeDense(Weftdensity, WeftEnds, Convert.ToDouble(TtlEnds), strHM);
                 qu.Enqueue("WAGKGBNET" + YarnPos);
-                qu.Enqueue(WYarngg);
+                qu.Enqueue(YarnNet);
                 qu.Enqueue("WAGKGBRUT" + YarnPos);
-                qu.Enqueue(Tbwaktm);
+                qu.Enqueue(YarnGross);
                 qu.Enqueue("WAGFDZ" + YarnPos);
                 qu.Enqueue(TtlEnds);
                 qu.Enqueue("WAGABF" + YarnPos);
@@ -839,11 +839,11 @@ namespace WPFExcelReport
                 string weaveType = dwWastamm["WABIND"].ToString();
                 string draftNumber = dwWastpass["WSPPASS"].ToString();
 
-                ARTICLEMASTERData dtAM = new ARTICLEMASTERData();
-                dsWeaveSource = dtAM.LoadSetWEAVE();
+                ARTICLEMASTERData articleMaster = new ARTICLEMASTERData();
+                dsWeaveSource = articleMaster.LoadSetWEAVE();
 
                 //query WEAVEPATTERN.FN
-                setWEAVEPATTERN = dtAM.QueryWeave(dsWeaveSource, weaveType, draftNumber);
+                setWEAVEPATTERN = articleMaster.QueryWeave(dsWeaveSource, weaveType, draftNumber);
 
                 setSource.Merge(setWEAVEPATTERN);
 
@@ -863,7 +863,7 @@ namespace WPFExcelReport
                     for (int i = 1; i <= 16; i++)
                     {
                         colNo += 1;
-                        field = "PG" + dtAM.Right("00" + i.ToString(), 2);
+                        field = "PG" + articleMaster.Right("00" + i.ToString(), 2);
                         if (dw.Table.Columns.Contains(field))
                         {
                             fieldValue = dw[field].ToString();
@@ -885,7 +885,7 @@ namespace WPFExcelReport
                     colNo += 1;
                     for (int i = 1; i <= 16; i++)
                     {
-                        field = "D" + dtAM.Right("00" + i.ToString(), 2);
+                        field = "D" + articleMaster.Right("00" + i.ToString(), 2);
                         if (dw.Table.Columns.Contains(field))
                         {
                             fieldValue = dw[field].ToString();
@@ -996,9 +996,9 @@ namespace WPFExcelReport
         {
             string field = "";
             string tableName = "";
-            bool isMuitRow = false;
+            bool isMultiRow = false;
             bool isPattern = false;
-            int arrayLenth = 0;
+            int rowNumber = 0;
             string tmpValue = "";
             Queue qu = new Queue();
             string ThisDay = "";
@@ -1082,16 +1082,16 @@ namespace WPFExcelReport
                 {
                     continue;
                 }
-                isMuitRow = false;
+                isMultiRow = false;
                 isPattern = false;
-                arrayLenth = 0;
+                rowNumber = 0;
 
                 // Tables listed in MultiRowTable get a two-digit row suffix on each field key, so
                 // the first row writes "WABIND01". Other tables reuse the bare column name, and a
                 // later row overwrites an earlier one.
                 if (MultiRowTable.Contains(tableName + ";"))
                 {
-                    isMuitRow = true;
+                    isMultiRow = true;
                 }
                 if (PatternTables.Contains(tableName + ";"))
                 {
@@ -1111,7 +1111,7 @@ namespace WPFExcelReport
                 }
                 foreach (DataRow r in dw.Rows)
                 {
-                    arrayLenth++;
+                    rowNumber++;
                     // WASTPASS rows go only through FillInDrafting and never through the column
                     // copy.
                     if (tableName == "WASTPASS")
@@ -1126,9 +1126,9 @@ namespace WPFExcelReport
                     foreach (DataColumn c in r.Table.Columns)
                     {
                         field = c.ColumnName;
-                        if (isMuitRow)
+                        if (isMultiRow)
                         {
-                            tmpValue = "00" + arrayLenth.ToString();
+                            tmpValue = "00" + rowNumber.ToString();
                             tmpValue = Right(tmpValue, 2);
                             field += tmpValue;
                         }
@@ -1482,7 +1482,7 @@ namespace WPFExcelReport
 
                 string TemplateFileFullName = "C:\\intex.w\\Report\\HLT\\HLTStandard.xls";
 
-                sheetname = m_GM.Convert8859P1ToGB2312(ArticleNum + "_" + ArticleVar + "_" + ArticleColor + "_" + ArticleFin);
+                sheetname = m_Base.Convert8859P1ToGB2312(ArticleNum + "_" + ArticleVar + "_" + ArticleColor + "_" + ArticleFin);
                 exAgent.Open(TemplateFileFullName);
                 exAgent.Company = this.strCompany;
                 exAgent.strExcelFile = this.strExcelFile;

@@ -31,7 +31,7 @@ namespace WPFExcelReport
                 #region Query each queued table
                 while (TableQueue.Count > 0)
                 {
-                    string CurTaleName = TableQueue.Dequeue() as string;
+                    string CurTableName = TableQueue.Dequeue() as string;
                     string CurSQL = TableQueue.Dequeue() as string;
                     orlReadCommand = OracleDB.CreateCommand();
                     orlReadCommand.CommandText = CurSQL;
@@ -40,7 +40,7 @@ namespace WPFExcelReport
                     {
                         // Only the first returned table is renamed, so any further tables keep the
                         // names the proxy gave them.
-                        dsResult.Tables[0].TableName = CurTaleName;
+                        dsResult.Tables[0].TableName = CurTableName;
                     }                 
                     foreach (DataTable dtTemp in dsResult.Tables)
                     {
