@@ -19,18 +19,7 @@ namespace WPFExcelReport
         /// <summary>Adds the greige tables, empty, with their columns.</summary>
         public DataSet LoadTableStructure(DataSet dsTarget)
         {
-            try
-            {
-                foreach (string table in new[] { "WASTAMM", "WAFARBEN", "WASTKE", "WASTGA", "WTGEW", "WASTPASS" })
-                {
-                    dsTarget = ImportDataTable(dsTarget, this.TableStructure(table));
-                }
-            }
-            catch (Exception ex)
-            {
-                Tracer.Error(ex.StackTrace, ex);
-            }
-            return dsTarget;
+            return this.AddTableStructures(dsTarget, "WASTAMM", "WAFARBEN", "WASTKE", "WASTGA", "WTGEW", "WASTPASS");
         }
 
         /// <summary>
@@ -426,6 +415,23 @@ namespace WPFExcelReport
             data.dsResult = data.Connect2Proxy(data.orlReadCommand);
             data.dsResult.Tables[0].TableName = table;
             return data.dsResult.Tables[0];
+        }
+
+        /// <summary>Adds the tables, empty, with their columns; a failure is logged and the set returned as it is so far.</summary>
+        public static DataSet AddTableStructures(this BaseFunction data, DataSet dsTarget, params string[] tables)
+        {
+            try
+            {
+                foreach (string table in tables)
+                {
+                    dsTarget = data.ImportDataTable(dsTarget, data.TableStructure(table));
+                }
+            }
+            catch (Exception ex)
+            {
+                Tracer.Error(ex.StackTrace, ex);
+            }
+            return dsTarget;
         }
 
         /// <summary>The table, empty, with its columns.</summary>

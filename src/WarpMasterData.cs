@@ -21,18 +21,7 @@ namespace WPFExcelReport
         /// <summary>Adds the beam tables, empty, with their columns.</summary>
         public DataSet LoadTableStructure(DataSet dsTarget)
         {
-            try
-            {
-                foreach (string table in new[] { "BSSATZ", "BSFARB", "BHSATZ", "BASTKE", "BASTGA" })
-                {
-                    dsTarget = ImportDataTable(dsTarget, this.TableStructure(table));
-                }
-            }
-            catch (Exception ex)
-            {
-                Tracer.Error(ex.StackTrace, ex);
-            }
-            return dsTarget;
+            return this.AddTableStructures(dsTarget, "BSSATZ", "BSFARB", "BHSATZ", "BASTKE", "BASTGA");
         }
 
         /// <summary>
